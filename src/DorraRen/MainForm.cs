@@ -739,14 +739,14 @@ namespace DorraRen
             tileBrushes = new Brush[nTiles, nSeens];
 
             int nSeen = 2;
-            tileColors[(int)TVisTile.Free, nSeen] = Color.FromArgb(255, 255, 226);
-            tileColors[(int)TVisTile.Goal, nSeen] = Color.FromArgb(0, 80, 0);
-            tileColors[(int)TVisTile.DEnd, nSeen] = Color.FromArgb(64, 0, 0);
+            tileColors[(int)TVisTile.Clear, nSeen] = Color.FromArgb(255, 255, 226);
+            tileColors[(int)TVisTile.OuterWall, nSeen] = Color.FromArgb(0, 80, 0);
+            tileColors[(int)TVisTile.WallBW, nSeen] = Color.FromArgb(64, 0, 0);
             tileColors[(int)TVisTile.Wall, nSeen] = Color.FromArgb(0, 0, 0);
-            tileColors[(int)TVisTile.Pick, nSeen] = Color.FromArgb(255, 0, 0);
-            tileColors[(int)TVisTile.Drop, nSeen] = Color.FromArgb(255, 64, 0);
-            tileColors[(int)TVisTile.CEnd, nSeen] = Color.FromArgb(192, 0, 0);
-            tileColors[(int)TVisTile.Item, nSeen] = Color.FromArgb(0, 255, 0);
+            tileColors[(int)TVisTile.Block, nSeen] = Color.FromArgb(255, 0, 0);
+            tileColors[(int)TVisTile.BlockExit, nSeen] = Color.FromArgb(255, 64, 0);
+            tileColors[(int)TVisTile.BlockBW, nSeen] = Color.FromArgb(192, 0, 0);
+            tileColors[(int)TVisTile.Exit, nSeen] = Color.FromArgb(0, 255, 0);
 
             for (int tile = 0; tile < nTiles; tile++)
             {
@@ -757,8 +757,8 @@ namespace DorraRen
                 tileColors[tile, 0] = MixColor(tileColors[tile, nSeen], Color.FromArgb(160, 160, 160), 0.5);
             }
             //Posebej nastavi stranske v temnejši sivi od tistih crtnih.
-            tileColors[(int)TVisTile.DEnd, 0] = tileColors[(int)TVisTile.Wall, 0];
-            tileColors[(int)TVisTile.CEnd, 0] = tileColors[(int)TVisTile.Pick, 0];
+            tileColors[(int)TVisTile.WallBW, 0] = tileColors[(int)TVisTile.Wall, 0];
+            tileColors[(int)TVisTile.BlockBW, 0] = tileColors[(int)TVisTile.Block, 0];
 
             for (int tile = 0; tile < nTiles; tile++)
                 for (int seen = 0; seen < nSeens; seen++)
@@ -874,7 +874,7 @@ namespace DorraRen
             if (ps.carries)
             {
                 float crad = moveSize * 0.25f;
-                g.FillEllipse(tileBrushes[(int)TVisTile.Pick, 2], xp - crad, yp - crad, 2 * crad, 2 * crad);
+                g.FillEllipse(tileBrushes[(int)TVisTile.Block, 2], xp - crad, yp - crad, 2 * crad, 2 * crad);
             }
 
         }
