@@ -179,7 +179,7 @@ namespace DorraRen
                 {
                     board = null;
                     gameLog = null;
-                    state = TConnState.OutsideGame;
+                    return;
                 }
 
                 board = board_.Clone();
@@ -194,6 +194,8 @@ namespace DorraRen
             internal void StartGame(TBoard board_)
             {
                 InitGame(board_);
+                if (board == null)
+                    return;
                 string zbudi_str = String.Format("ZBUDI_SE {0} {1} {2}", board.w, board.h, board.vis);
                 state = TConnState.SendZbudiSe;
                 SendLine(zbudi_str);
@@ -1098,10 +1100,16 @@ namespace DorraRen
         {
             System.Diagnostics.Debug.Write("OnAsyncAccept");
 
+            System.Net.Sockets.Socket listener = (System.Net.Sockets.Socket)ar.AsyncState;
             System.Net.Sockets.Socket sock = null;
             try
             {
-                sock = srvSocket.EndAccept(ar);
+                sock = listener.EndAccept(ar);
+            }
+            catch (ObjectDisposedException)
+            {
+                // InitSrvSocket closed this listener and has already armed the new one.
+                return;
             }
             catch (ArgumentException exc)
             {
@@ -1126,7 +1134,7 @@ namespace DorraRen
             }
 
             // Re-arms accepting for the next connection after every attempt.
-            srvSocket.BeginAccept(new AsyncCallback(OnAsyncAccept), srvSocket);
+            listener.BeginAccept(new AsyncCallback(OnAsyncAccept), listener);
         }
 
         /// <summary>
