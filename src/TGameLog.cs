@@ -96,6 +96,7 @@ class TGameLog {
     StreamReader f = new StreamReader(fileName);
 
     board = new TBoard(f);
+    InitFromBoard(board);
 
     playerName = "?";
     while (true) {
@@ -128,8 +129,6 @@ class TGameLog {
 
     // Moves are collected first and replayed only after the board exists, so a move that fails
     // during replay still adds its state.
-    InitFromBoard(board);
-
     TMoveResult mr;
     string errDesc;
 

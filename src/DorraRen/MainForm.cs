@@ -641,6 +641,7 @@ namespace DorraRen
                     fnCurBoard = new_fn;
                     board = new_board;
                     labFnCurBoard.Text = String.Format("{0} (velikost {1} * {2}, vidljivost {3})", fnCurBoard, board.w, board.h, board.vis);
+                    gameLogFromFile = null;
 
                     if (playerConn != null)
                     {
