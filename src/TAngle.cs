@@ -38,10 +38,13 @@ struct TAngle : IComparable<TAngle>
 
     public override int GetHashCode()
     {
-        // Hashes equal angles such as (1,2) and (2,4) to different values, though Equals treats
-        // them as equal.
-        int yZigZa = y < 0 ? 2 * -y + 1 : 2 * y;
-        return (yZigZa + x) * (yZigZa + x + 1) + x;
+        // Reduced to lowest terms first, so equal angles such as (1,2) and (2,4) hash alike.
+        int gcd = x, rest = Math.Abs(y);
+        while (rest != 0) { int t = gcd % rest; gcd = rest; rest = t; }
+        if (gcd == 0) gcd = 1;    // (0,0), a default TAngle
+        int xr = x / gcd, yr = y / gcd;
+        int yZigZa = yr < 0 ? 2 * -yr + 1 : 2 * yr;
+        return (yZigZa + xr) * (yZigZa + xr + 1) + xr;
     }
     
     public static bool operator <(TAngle a, TAngle b)

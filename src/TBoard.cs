@@ -109,8 +109,14 @@ class TBoard
     internal TBoard(string fileName)
     {
         StreamReader f = new StreamReader(fileName);
-        Load(f);
-        f.Close();
+        try
+        {
+            Load(f);
+        }
+        finally
+        {
+            f.Close();
+        }
     }
 
     /// <summary>

@@ -95,37 +95,40 @@ class TGameLog {
     List<TMove> moves = new List<TMove>();
     StreamReader f = new StreamReader(fileName);
 
-    board = new TBoard(f);
-    InitFromBoard(board);
+    try {
+      board = new TBoard(f);
+      InitFromBoard(board);
 
-    playerName = "?";
-    while (true) {
-      s = f.ReadLine();
-      // An empty line ends the log, so any moves after a blank line are never replayed.
-      if (s == null || s.Length == 0) break;
-      arr = s.Split(' ');
-      if (arr.Length <= 0) continue;
-      txt = arr[0].ToLower();
-      if (txt == "PlayerName".ToLower()) {
-        playerName = s.Substring(txt.Length).Trim(); //odstranimo "PlayerName"
-        continue;
+      playerName = "?";
+      while (true) {
+        s = f.ReadLine();
+        // An empty line ends the log, so any moves after a blank line are never replayed.
+        if (s == null || s.Length == 0) break;
+        arr = s.Split(' ');
+        if (arr.Length <= 0) continue;
+        txt = arr[0].ToLower();
+        if (txt == "PlayerName".ToLower()) {
+          playerName = s.Substring(txt.Length).Trim(); //odstranimo "PlayerName"
+          continue;
+        }
+
+        if (txt != "Move".ToLower()) continue;
+        // A "Move" line with no second word throws IndexOutOfRangeException here.
+        txt = arr[1].ToLower();
+
+        TMove mv = TMove.Nothing;
+        // Unknown move names stay Nothing and are dropped instead of being replayed.
+        if (txt == "TurnLeft".ToLower()) mv = TMove.TurnLeft;
+        if (txt == "TurnRight".ToLower()) mv = TMove.TurnRight;
+        if (txt == "UTurn".ToLower()) mv = TMove.UTurn;
+        if (txt == "Drop".ToLower()) mv = TMove.Drop;
+        if (txt == "PickUp".ToLower()) mv = TMove.PickUp;
+        if (txt == "Forward".ToLower()) mv = TMove.Forward;
+        if (mv != TMove.Nothing) moves.Add(mv);
       }
-
-      if (txt != "Move".ToLower()) continue;
-      // A "Move" line with no second word throws IndexOutOfRangeException here.
-      txt = arr[1].ToLower();
-
-      TMove mv = TMove.Nothing;
-      // Unknown move names stay Nothing and are dropped instead of being replayed.
-      if (txt == "TurnLeft".ToLower()) mv = TMove.TurnLeft;
-      if (txt == "TurnRight".ToLower()) mv = TMove.TurnRight;
-      if (txt == "UTurn".ToLower()) mv = TMove.UTurn;
-      if (txt == "Drop".ToLower()) mv = TMove.Drop;
-      if (txt == "PickUp".ToLower()) mv = TMove.PickUp;
-      if (txt == "Forward".ToLower()) mv = TMove.Forward;
-      if (mv != TMove.Nothing) moves.Add(mv);
+    } finally {
+      f.Close();
     }
-    f.Close();
 
     // Moves are collected first and replayed only after the board exists, so a move that fails
     // during replay still adds its state.

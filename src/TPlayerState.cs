@@ -416,10 +416,10 @@ class TPlayerState
     internal TPlayerState Clone()
     {
         TPlayerState ps = (TPlayerState)MemberwiseClone();
-        // The arrays are copied so moves applied to the clone leave this state unchanged. seenNow
-        // stays shared, and InitSeenNow clears it in place.
+        // The arrays and seenNow are copied so moves applied to the clone leave this state unchanged.
         if (m_seen != null) ps.m_seen = (TSeen[,])m_seen.Clone();
         if (m_tiles != null) ps.m_tiles = (TVisTile[,])m_tiles.Clone();
+        if (seenNow != null) ps.seenNow = new List<TSeenTile>(seenNow);
         return ps;
     }
 

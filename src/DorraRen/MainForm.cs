@@ -418,8 +418,8 @@ namespace DorraRen
                     string recvd = new string(trans);
                     recvStr += recvd;
 
-                    // A zero length means the peer closed; nothing is appended and the receive is
-                    // re-armed unless a line is already buffered.
+                    // A zero length means the peer closed; nothing is appended and, unless a line is
+                    // already buffered, the connection is aborted.
                     if (len > 0)
                         System.Diagnostics.Debug.Write(recvd);
 
@@ -434,6 +434,8 @@ namespace DorraRen
                         line = line.Trim();
                         OnRecvLine(line);
                     }
+                    else if (len == 0)
+                        AbortConn();
                     else
                     {
                         socket.BeginReceive(recvBuf, 0, recvBufLen, System.Net.Sockets.SocketFlags.None, OnRecv, state);
@@ -802,7 +804,7 @@ namespace DorraRen
                     tileSize = 1;    //ni moc, no :)
             }
             if (tileSize > maxTileSize)
-                tileSize = 20;
+                tileSize = maxTileSize;
 
             //zacetek celic v x in y
             int left = (cx - (w - 1) * borderWidth - w * tileSize) / 2;
@@ -848,6 +850,8 @@ namespace DorraRen
                         if (ps.GetSeen(x, y + 1) != TSeen.Now) g.DrawLine(pen, x1, y2, x2, y2);
                     }
                 }
+
+            pen.Dispose();
 
             // Arrow triangle: tip half a size ahead in the facing direction, two back corners a
             // quarter size to each side. (dir+1)%4 and (dir+3)%4 are the two perpendicular
@@ -896,13 +900,17 @@ namespace DorraRen
 
             if (bmOffscreen == null ||
                 bmOffscreen.Width != cx || bmOffscreen.Height != cy)
+            {
+                if (bmOffscreen != null)
+                    bmOffscreen.Dispose();
                 bmOffscreen = new Bitmap(cx, cy);
+            }
 
             graphics = Graphics.FromImage(bmOffscreen);
 
 
             //pocisti
-            graphics.FillRectangle(new SolidBrush(Color.White), 0, 0, cx, cy);
+            graphics.FillRectangle(Brushes.White, 0, 0, cx, cy);
 
             int lbIndex = lbGameLog.SelectedIndex;
             // With no selection the first state is shown.
@@ -1040,9 +1048,20 @@ namespace DorraRen
             if (newPort == curPort)
                 return;
 
+            int oldPort = curPort;
             curPort = newPort;
 
-            InitSrvSocket();
+            try
+            {
+                InitSrvSocket();
+            }
+            catch (Exception exc)
+            {
+                // A port out of range or in use: the server goes back to the old one.
+                ErrorBox(exc.ToString());
+                curPort = oldPort;
+                InitSrvSocket();
+            }
         }
 
 

@@ -138,6 +138,15 @@ public class MainFormTests : IDisposable
         return p;
     }
 
+    void LeaveAfterGreeting(int port)
+    {
+        Player p = new Player(port);
+        players.Add(p);
+        Assert.StartsWith("LabirintViewer ", p.Read());
+        p.client.Close();
+        Pump(() => false, 300);
+    }
+
     [Fact]
     public void StartListensOn1176WithNoPlayer()
     {
@@ -235,6 +244,9 @@ public class MainFormTests : IDisposable
         Pump(p.Closed);
         Assert.True(p.Closed());
         Pump(() => Status == "ni povezave");
+
+        // A player who leaves while its AVE is awaited makes room for the next one.
+        LeaveAfterGreeting(1176);
         Login("Drugi");
     }
 
@@ -252,12 +264,36 @@ public class MainFormTests : IDisposable
         Assert.Equal("ZBUDI_SE 5 3 1", p.Read());
     }
 
+    // Answers "Izberi drug port..." with the text given and closes any error box it shows.
+    void ChoosePort(string text)
+    {
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                if (f is PortForm)
+                {
+                    f.Controls.Find("edPortNo", true)[0].Text = text;
+                    ((Button)f.Controls.Find("btnOk", true)[0]).PerformClick();
+                }
+                else if (f != form)
+                    f.Close();
+        };
+        timer.Start();
+        Click("btnSelectPort_Click");
+        Pump(() => Application.OpenForms.Count == 1, 1000);
+        timer.Dispose();
+    }
+
     [Fact]
     public void AnotherPortTakesPlayersInsteadOf1176()
     {
-        // What btnSelectPort_Click does once its dialog has given 1177.
-        Set("curPort", 1177);
-        Call("InitSrvSocket");
+        // A port out of range is refused and the server stays on 1176.
+        ChoosePort("99999");
+        Assert.Equal("Poslušam na portu 1176.", ((Label)Get("labCurPort")).Text);
+        LeaveAfterGreeting(1176);
+
+        ChoosePort("1177");
         Pump(() => false, 200);
         Assert.Equal("Poslušam na portu 1177.", ((Label)Get("labCurPort")).Text);
         Login("Robi", 1177);

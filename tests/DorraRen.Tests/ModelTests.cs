@@ -121,6 +121,12 @@ public class ModelTests
     {
         // The block right ahead hides all of the row behind it.
         Assert.Equal("1 0 #", Seen(new TPlayerState(Board(maze), 1, 2, TDir.Right)));
+        // A move in the next state of a game leaves what the earlier state sees.
+        TGameLog log = new TGameLog(Board(maze));
+        TMoveResult mr;
+        string errDesc;
+        log.ApplyMove(TMove.TurnLeft, out mr, out errDesc);
+        Assert.Equal("1 0 #", Seen(log.states[0]));
         // Nothing in the way: sorted by the angle column/rowsAhead, nearer first; the border is Z.
         TPlayerState ps = new TPlayerState(Board(maze), 3, 2, TDir.Right);
         Assert.Equal("1 -1 . 2 -2 Z 2 -1 . 1 0 x 2 0 # 2 1 . 1 1 . 2 2 Z", Seen(ps));
