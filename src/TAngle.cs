@@ -40,7 +40,12 @@ struct TAngle : IComparable<TAngle>
     {
         // Reduced to lowest terms first, so equal angles such as (1,2) and (2,4) hash alike.
         int gcd = x, rest = Math.Abs(y);
-        while (rest != 0) { int t = gcd % rest; gcd = rest; rest = t; }
+        while (rest != 0)
+        {
+            int t = gcd % rest;
+            gcd = rest;
+            rest = t;
+        }
         if (gcd == 0) gcd = 1;    // (0,0), a default TAngle
         int xr = x / gcd, yr = y / gcd;
         int yZigZa = yr < 0 ? 2 * -yr + 1 : 2 * yr;
