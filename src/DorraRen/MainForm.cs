@@ -35,7 +35,7 @@ namespace DorraRen
         DateTime lastAcceptTime = DateTime.MinValue;
         TPlayerConn playerConn = null;
 
-        //(B1) Z oddaljenim strežnikom.
+        //Z oddaljenim strežnikom.
         bool startGameFlag = false;
         /// <summary>
         /// True from the moment a QV question is sent until ProcessMove has applied the answer;
@@ -68,7 +68,7 @@ namespace DorraRen
         private System.ComponentModel.IContainer components = null;
 
 
-        //(B1) To je povezava, s katero prejemamo premike oddaljenega igralca.
+        //To je povezava, s katero prejemamo premike oddaljenega igralca.
         enum TConnState {
             NotConnected,  //nimamo povezave z oddaljenim strežnikom
             SendSrvInfo, RecvAve, SendAveConfirm, //začetno rokovanje -- pošiljamo / prebiramo
@@ -80,7 +80,7 @@ namespace DorraRen
             InGame  //povezava je konzistentna, igra teče
         }
 
-        //(B2) Podatki o povezavi z oddaljenim strežnikom
+        //Podatki o povezavi z oddaljenim strežnikom
         class TPlayerConn
         {
             /// <summary>
@@ -584,8 +584,6 @@ namespace DorraRen
         }
 
 
-        //================ NUMBER GROUP
-
         private void btnNewGame_Click(object sender, EventArgs e)
         {
             // Leaves recording mode so the live log becomes the one displayed; the game itself
@@ -600,8 +598,6 @@ namespace DorraRen
             RebuildLbGameLog();
         }
 
-
-        //================ BOARD GROUP
 
         void StopCurrentGame(TMoveResult mr, string why)
         {
@@ -663,8 +659,6 @@ namespace DorraRen
 
             }
         }
-
-        //================ FROM-FILE GROUP
 
         private void btnLoadLog_Click(object sender, EventArgs e)
         {
@@ -937,8 +931,6 @@ namespace DorraRen
         }
 
 
-        //================ CURRENT GAME GROUP
-
         private void lbGameLog_SelectedIndexChanged(object sender, EventArgs e)
         {
             RepaintGame();
@@ -1033,8 +1025,6 @@ namespace DorraRen
                 playOneStepFlag = true;
         }
 
-
-        //================ NETWORK GROUP
 
         private void btnSelectPort_Click(object sender, EventArgs e)
         {
@@ -1295,8 +1285,6 @@ namespace DorraRen
             }
         }
 
-
-        //================ SAVE GROUP
 
         private void btnSaveLog_Click(object sender, EventArgs e)
         {
