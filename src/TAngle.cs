@@ -48,8 +48,8 @@ struct TAngle : IComparable<TAngle>
         }
         if (gcd == 0) gcd = 1;    // (0,0), a default TAngle
         int xr = x / gcd, yr = y / gcd;
-        int yZigZa = yr < 0 ? 2 * -yr + 1 : 2 * yr;
-        return (yZigZa + xr) * (yZigZa + xr + 1) + xr;
+        int yZigZag = yr < 0 ? 2 * -yr + 1 : 2 * yr;
+        return (yZigZag + xr) * (yZigZag + xr + 1) + xr;
     }
     
     public static bool operator <(TAngle a, TAngle b)

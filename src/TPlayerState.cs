@@ -386,15 +386,15 @@ class TPlayerState
                 int xt = xp + y * tdx + x * tex;
                 int yt = yp + y * tdy + x * tey;
                 SetSeen(xt, yt, TSeen.Now);
-                TVisTile mr = GetTile(xt, yt);
-                TClientTile cr;
-                if (mr == TVisTile.Clear) cr = TClientTile.Clear;
-                else if (mr == TVisTile.Exit) cr = TClientTile.Exit;
-                else if (mr == TVisTile.Block || mr == TVisTile.BlockBW || mr == TVisTile.BlockExit || mr == TVisTile.Wall || mr == TVisTile.WallBW || mr == TVisTile.OuterWall)
+                TVisTile vt = GetTile(xt, yt);
+                TClientTile ct;
+                if (vt == TVisTile.Clear) ct = TClientTile.Clear;
+                else if (vt == TVisTile.Exit) ct = TClientTile.Exit;
+                else if (vt == TVisTile.Block || vt == TVisTile.BlockBW || vt == TVisTile.BlockExit || vt == TVisTile.Wall || vt == TVisTile.WallBW || vt == TVisTile.OuterWall)
                 {                        
-                    cr = TClientTile.BlockOrWall;
-                    if (mr == TVisTile.Wall || mr == TVisTile.WallBW || mr == TVisTile.OuterWall)
-                        if (xt == 0 || yt == 0 || xt == w - 1 || yt == h - 1) cr = TClientTile.OuterWall;
+                    ct = TClientTile.BlockOrWall;
+                    if (vt == TVisTile.Wall || vt == TVisTile.WallBW || vt == TVisTile.OuterWall)
+                        if (xt == 0 || yt == 0 || xt == w - 1 || yt == h - 1) ct = TClientTile.OuterWall;
                     bool blocked2;
                     // Every block or wall adds its angles to the shadow; it cannot already be
                     // fully covered, because covered tiles are skipped above.
@@ -404,9 +404,9 @@ class TPlayerState
                 else
                 {
                     Trace.Assert(false);
-                    cr = TClientTile.Clear;
+                    ct = TClientTile.Clear;
                 }
-                seenNow.Add(new TSeenTile(y, x, cr));
+                seenNow.Add(new TSeenTile(y, x, ct));
             }                               
         }
         // Sorted by angle, then by distance, as TSeenTile.CompareTo orders them.
