@@ -731,13 +731,13 @@ namespace DorraRen
 
             // Must match the number of TVisTile and TSeen values, since their integer values index
             // these arrays directly.
-            const int nTiles = 8;
+            const int nTiles = (int)TVisTile.Max;
             const int nSeens = 3;
 
             tileColors = new Color[nTiles, nSeens];
             tileBrushes = new Brush[nTiles, nSeens];
 
-            int nSeen = 2;
+            int nSeen = (int)TSeen.Now;
             tileColors[(int)TVisTile.Clear, nSeen] = Color.FromArgb(255, 255, 226);
             tileColors[(int)TVisTile.OuterWall, nSeen] = Color.FromArgb(0, 80, 0);
             tileColors[(int)TVisTile.WallBW, nSeen] = Color.FromArgb(64, 0, 0);
@@ -750,14 +750,14 @@ namespace DorraRen
             for (int tile = 0; tile < nTiles; tile++)
             {
                 //STRANSKE
-                tileColors[tile, 1] = MixColor(tileColors[tile, nSeen], Color.FromArgb(160, 160, 160), 0.2);
+                tileColors[tile, (int)TSeen.Before] = MixColor(tileColors[tile, nSeen], Color.FromArgb(160, 160, 160), 0.2);
 
                 //CRTNE
-                tileColors[tile, 0] = MixColor(tileColors[tile, nSeen], Color.FromArgb(160, 160, 160), 0.5);
+                tileColors[tile, (int)TSeen.Never] = MixColor(tileColors[tile, nSeen], Color.FromArgb(160, 160, 160), 0.5);
             }
             //Posebej nastavi stranske v temnejši sivi od tistih crtnih.
-            tileColors[(int)TVisTile.WallBW, 0] = tileColors[(int)TVisTile.Wall, 0];
-            tileColors[(int)TVisTile.BlockBW, 0] = tileColors[(int)TVisTile.Block, 0];
+            tileColors[(int)TVisTile.WallBW, (int)TSeen.Never] = tileColors[(int)TVisTile.Wall, (int)TSeen.Never];
+            tileColors[(int)TVisTile.BlockBW, (int)TSeen.Never] = tileColors[(int)TVisTile.Block, (int)TSeen.Never];
 
             for (int tile = 0; tile < nTiles; tile++)
                 for (int seen = 0; seen < nSeens; seen++)
@@ -875,7 +875,7 @@ namespace DorraRen
             if (ps.carries)
             {
                 float crad = moveSize * 0.25f;
-                g.FillEllipse(tileBrushes[(int)TVisTile.Block, 2], xp - crad, yp - crad, 2 * crad, 2 * crad);
+                g.FillEllipse(tileBrushes[(int)TVisTile.Block, (int)TSeen.Now], xp - crad, yp - crad, 2 * crad, 2 * crad);
             }
 
         }
@@ -1096,8 +1096,7 @@ namespace DorraRen
 
             labCurPort.Text = String.Format("Poslušam na portu {0}.", curPort);
 
-            AsyncCallback ccb = new AsyncCallback(OnAsyncAccept);
-            srvSocket.BeginAccept(ccb, srvSocket);
+            srvSocket.BeginAccept(new AsyncCallback(OnAsyncAccept), srvSocket);
 
             timerNet.Enabled = true;
         }
